@@ -10,7 +10,7 @@ namespace blFlujoDocumentos.Tests
     /// </summary>
     internal class BaseDatos
     {
-        private const string Filas =
+        private const string FilasDelAnfitrion =
             "INSERT INTO TUser DEFAULT VALUES; INSERT INTO TUser DEFAULT VALUES;" +
             "INSERT INTO Almacen (Descripcion) VALUES ('Central'), ('Norte');" +
             "INSERT INTO Divisa (Codigo, TCambio) VALUES ('USD', 20), ('MXN', 1);" +
@@ -22,7 +22,7 @@ namespace blFlujoDocumentos.Tests
 
         public BaseDatos(bool conEsquema = true, string filasExtra = "")
         {
-            Ejecutar(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "host.sql")) + Filas + filasExtra);
+            Ejecutar(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "host.sql")) + FilasDelAnfitrion + filasExtra);
             Acceso = new Access(Conexion);
             Motor.createDriver(Acceso);
             if (conEsquema)
@@ -56,19 +56,28 @@ namespace blFlujoDocumentos.Tests
             return (long)Valor("SELECT COUNT(*) FROM " + tabla + " WHERE " + filtro);
         }
 
-        public List<string> Columnas(string tabla)
+        /// <summary>
+        /// Cada fila como sus valores separados por espacios (los números sin ceros de más).
+        /// </summary>
+        public List<string> Filas(string sql)
         {
-            var columnas = new List<string>();
+            var filas = new List<string>();
             using (var c = new SqliteConnection(Conexion))
             {
                 c.Open();
                 var cmd = c.CreateCommand();
-                cmd.CommandText = "SELECT name FROM pragma_table_info('" + tabla + "')";
+                cmd.CommandText = sql;
                 using (var r = cmd.ExecuteReader())
                     while (r.Read())
-                        columnas.Add(r.GetString(0));
+                        filas.Add(string.Join(" ", Enumerable.Range(0, r.FieldCount).Select(i => r.GetValue(i) is string texto ? texto :
+                            Convert.ToDecimal(r.GetValue(i)).ToString(System.Globalization.CultureInfo.InvariantCulture))));
             }
-            return columnas;
+            return filas;
+        }
+
+        public List<string> Columnas(string tabla)
+        {
+            return Filas("SELECT name FROM pragma_table_info('" + tabla + "')");
         }
 
         public T Cargar<T>(int sys_pk)
