@@ -116,10 +116,10 @@ namespace talnoza.Data.DataAccess
                 {
                     if (!r.Read())
                         return false;
+                    List<PropertyInfo> campos = Entity.campos(entity.GetType()).ToList();
                     for (int i = 0; i < r.FieldCount; i++)
                     {
-                        PropertyInfo campo = Entity.campos(entity.GetType())
-                            .FirstOrDefault(c => string.Equals(c.Name, r.GetName(i), StringComparison.OrdinalIgnoreCase));
+                        PropertyInfo campo = campos.FirstOrDefault(c => string.Equals(c.Name, r.GetName(i), StringComparison.OrdinalIgnoreCase));
                         if (campo != null)
                             campo.SetValue(entity, valor(campo.PropertyType, r.IsDBNull(i) ? null : r.GetValue(i)));
                     }
