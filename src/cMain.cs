@@ -237,6 +237,7 @@ namespace blFlujoDocumentos
                 docf_DDocumento oDDoc = (docf_DDocumento)this.oDriver.GetEntityObject("docf_DDocumento");
 
                 Parameters parameters = new Parameters();
+                bool transaccionIniciada = false;
 
                 try
                 {
@@ -357,6 +358,7 @@ namespace blFlujoDocumentos
                     {
                         //Insercion en base de datos valida
                         this.oDriver.Manipulation.begin();
+                        transaccionIniciada = true;
                         // The folio is saved within the transaction that is already open, so
                         // boWithTrans is false here. boIncrementar lets the folio move up if the
                         // number is already taken. This must run before the document is saved,
@@ -391,7 +393,9 @@ namespace blFlujoDocumentos
                 catch (Exception e)
                 {
                     // Any exception, including a missing column or DBNull in a converted field,
-                    // ends here. No rollback is issued in this catch.
+                    // ends here. A transaction begun above is rolled back.
+                    if (transaccionIniciada)
+                        this.oDriver.Manipulation.rollback();
                     oDoc = null;
                     this.setLastErrDescription(e.Message);
                     return null;
@@ -476,6 +480,7 @@ namespace blFlujoDocumentos
         /// <returns>Documento de requisicion de ingredientes</returns>
         public docf_Documento generarRequisicionIngredientes(int inpkDocumento, int inpktipo, string stSerie, int inpkusuario, int NumFolio)
         {
+            bool transaccionIniciada = false;
             try
             {
                 // A null stSerie throws here. The outer catch then returns null with the generic
@@ -525,6 +530,8 @@ namespace blFlujoDocumentos
                 FoliosDocumentos ofolio = (FoliosDocumentos)this.oDriver.GetEntityObject("FoliosDocumentos");
                 // asigna nuevo folio para documento reque ingred
                 ofolio = this.nuevoFolio(this.cDocumento_IDDoc, stSerie, NumFolio);
+                if (ofolio == null)
+                    return null;
                 inDoc.IFolio = ofolio;
                 // The source document's destination warehouse becomes both the warehouse and the
                 // destination of the requisition.
@@ -623,6 +630,7 @@ namespace blFlujoDocumentos
                 {
                     //Insercion en base de datos valida
                     this.oDriver.Manipulation.begin();
+                    transaccionIniciada = true;
                     // The folio is saved inside the current transaction, with the number moving up
                     // if it is taken, and before the document that refers to it.
                     if (!this.fijarFolio(ofolio, true, false))
@@ -651,7 +659,11 @@ namespace blFlujoDocumentos
                 }
             }
             catch (Exception e)
-            { this.setLastErrDescription("No se pudieron obtener o asignar los valores de campos requeridos."); return null; }
+            {
+                if (transaccionIniciada)
+                    this.oDriver.Manipulation.rollback();
+                this.setLastErrDescription("No se pudieron obtener o asignar los valores de campos requeridos."); return null;
+            }
         }
 
 
@@ -1792,9 +1804,8 @@ namespace blFlujoDocumentos
                 oStatus.ID = inID;
                 oStatus.Descripcion = stDescripcion;
 
-                if (oStatus.validateRequiredFields())
+                if (oStatus.validateRequiredFields() && this.oDriver.Manipulation.save(oStatus))
                 {
-                    this.oDriver.Manipulation.save(oStatus);
                     return oStatus;
                 }
                 else
@@ -1827,9 +1838,8 @@ namespace blFlujoDocumentos
                 oCambioE.IActual = oActual;
                 oCambioE.INuevo = oNuevo;
 
-                if (oCambioE.validateRequiredFields())
+                if (oCambioE.validateRequiredFields() && this.oDriver.Manipulation.save(oCambioE))
                 {
-                    this.oDriver.Manipulation.save(oCambioE);
                     oCambioE = null;
                     return true;
                 }

@@ -51,6 +51,20 @@ namespace blFlujoDocumentos.Tests
             }
         }
 
+        /// <summary>
+        /// Otra conexión con una lectura a medias: mientras no se libere, ningún commit termina.
+        /// </summary>
+        public IDisposable Leyendo()
+        {
+            var c = new SqliteConnection(Conexion);
+            c.Open();
+            var cmd = c.CreateCommand();
+            cmd.CommandText = "SELECT * FROM TUser";
+            var r = cmd.ExecuteReader();
+            r.Read();
+            return c;
+        }
+
         public long Cuenta(string tabla, string filtro = "1 = 1")
         {
             return (long)Valor("SELECT COUNT(*) FROM " + tabla + " WHERE " + filtro);

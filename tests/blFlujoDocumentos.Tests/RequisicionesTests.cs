@@ -44,13 +44,19 @@ namespace blFlujoDocumentos.Tests
             Assert.Null(DebajoDelMinimo(bd, null, 1));
             Assert.Equal("No se han indicado los parámetros(objetos) correctos.", bd.Motor.lastErrorDescription);
 
+            // Si el commit falla, la transacción se deshace y la siguiente requisición se guarda.
+            bd.Motor.createDriver(new talnoza.Data.DataAccess.Access(bd.Conexion + ";Default Timeout=1"));
+            using (bd.Leyendo())
+                Assert.Null(DebajoDelMinimo(bd, bd.Cargar<Almacen>(1), 1));
+            Assert.Equal(7, DebajoDelMinimo(bd, bd.Cargar<Almacen>(1), 1)?.IFolio.Folio);
+
             // Si el documento no se guarda, el folio y el block vuelven atrás con la transacción.
             bd.Ejecutar("DROP TABLE docf_DDocumento");
             Assert.Null(DebajoDelMinimo(bd, bd.Cargar<Almacen>(1), 1));
             Assert.StartsWith("Error al guardar documento.", bd.Motor.lastErrorDescription);
-            Assert.Equal(1, bd.Cuenta("docf_Documento"));
-            Assert.Equal(1, bd.Cuenta("FoliosDocumentos"));
-            Assert.Equal(6L, bd.Valor("SELECT FUltimo FROM BlockDocumentos"));
+            Assert.Equal(2, bd.Cuenta("docf_Documento"));
+            Assert.Equal(2, bd.Cuenta("FoliosDocumentos"));
+            Assert.Equal(7L, bd.Valor("SELECT FUltimo FROM BlockDocumentos"));
         }
 
         [Fact]
@@ -78,6 +84,11 @@ namespace blFlujoDocumentos.Tests
                 " AND IStatus = (SELECT Sys_PK FROM docf_Status WHERE ID = 103)" +
                 " AND IFolio = (SELECT Sys_PK FROM FoliosDocumentos WHERE Block = 1 AND Folio = 6)"));
             Assert.Equal(new[] { "1 4 4 6 2 5", "6 8 40 60 7 7", "7 10 5 7 0 9" }, bd.Filas(Lineas + req.sys_pk + " ORDER BY IProducto"));
+
+            bd.Motor.createDriver(new talnoza.Data.DataAccess.Access(bd.Conexion + ";Default Timeout=1"));
+            using (bd.Leyendo())
+                Assert.Null(bd.Motor.generarRequisicionIngredientes(1, 2, "A", 1, 0));
+            Assert.Equal(7, bd.Motor.generarRequisicionIngredientes(1, 2, "A", 1, 0)?.IFolio.Folio);
 
             Assert.Null(bd.Motor.generarRequisicionIngredientes(0, 2, "A", 1, 0));
             Assert.Equal("No se han indicado los parámetros correctos", bd.Motor.lastErrorDescription);
