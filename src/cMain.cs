@@ -253,7 +253,7 @@ namespace blFlujoDocumentos
                     else
                         qryDoc = "qryDocFlujo_ExistenciasDebajoMinimo_bl";
 
-                    DataSet tablaResul = (DataSet)this.oDriver.Query.dataset(qryDoc, parameters);
+                    DataSet tablaResul = this.oDriver.Query.dataset(qryDoc, parameters);
 
                     if (tablaResul == null)
                     {
@@ -302,7 +302,7 @@ namespace blFlujoDocumentos
                         // its own product reference.
                         Divisa mdivisaProducto = (Divisa)this.oDriver.GetEntityObject("Divisa");
                         Producto oProducto = (Producto)this.oDriver.GetEntityObject("Producto");
-                        oDDoc = (docf_DDocumento)oDoc.Detalle.NewItem();
+                        oDDoc = oDoc.Detalle.NewItem();
                         
                         resultado = this.oDriver.Manipulation.load(oProducto, Convert.ToInt32(detalle["producto_sys_pk"]));
                         if (!resultado)
@@ -545,7 +545,7 @@ namespace blFlujoDocumentos
                 // Pasa instancia Tipo y agrega el tipo actual
                 parameterQuery.add("pStatusActual", inpktipo);
                 // consulta status actual desde tipo actual
-                DataSet tablaResul = (DataSet)this.oDriver.Query.dataset("qryDocFlujo_CargarStatus", parameterQuery);
+                DataSet tablaResul = this.oDriver.Query.dataset("qryDocFlujo_CargarStatus", parameterQuery);
                 // Instancia Status
                 docf_Status ostatus = (docf_Status)this.oDriver.GetEntityObject("docf_Status");
                 // carga status y asigna a documento PEDIDO 
@@ -559,7 +559,7 @@ namespace blFlujoDocumentos
                 tablaResul = null;
                 parameterQuery = null;
                 parameters.add("pDocumento", oDocumento.sys_pk);
-                DataSet tablaResul2 = (DataSet)this.oDriver.Query.dataset("qryDocFlujo_NvaRequisicionDeIngredientesAPartirDeRecetas_bl", parameters);
+                DataSet tablaResul2 = this.oDriver.Query.dataset("qryDocFlujo_NvaRequisicionDeIngredientesAPartirDeRecetas_bl", parameters);
                 // One Divisa instance is reused for every row and is also passed into the recipe
                 // expansion, so it holds whichever currency was loaded last.
                 Divisa mdivisaProducto = (Divisa)this.oDriver.GetEntityObject("Divisa");
@@ -570,7 +570,7 @@ namespace blFlujoDocumentos
                     if (!(Convert.ToInt32(detalle["IClase"]) == 2 || Convert.ToInt32(detalle["IClase"]) == 5))
                     {
                         Producto oProducto = (Producto)this.oDriver.GetEntityObject("Producto");
-                        docf_DDocumento dddoc = (docf_DDocumento)inDoc.Detalle.NewItem();
+                        docf_DDocumento dddoc = inDoc.Detalle.NewItem();
                         // carga producto
                         resultado = this.oDriver.Manipulation.load(oProducto, Convert.ToInt32(detalle["sys_pk"]));
                         if (!resultado)
@@ -681,7 +681,7 @@ namespace blFlujoDocumentos
             {
                 Parameters parameters = new Parameters();
                 parameters.add("PKProducto", pkProductoReceta);
-                DataSet tablaProductosEnReceta = (DataSet)this.oDriver.Query.dataset("qryDocFlujo_IngredientesDeRecetas", parameters);
+                DataSet tablaProductosEnReceta = this.oDriver.Query.dataset("qryDocFlujo_IngredientesDeRecetas", parameters);
                 docf_DDocumento dddoc = null;
                 bool existe = false;
                 foreach (DataRow detalle in tablaProductosEnReceta.Tables[0].Rows)
@@ -710,7 +710,7 @@ namespace blFlujoDocumentos
                         if (!existe)
                         {
                             Producto oProducto = (Producto)this.oDriver.GetEntityObject("Producto");
-                            dddoc = (docf_DDocumento)doc.Detalle.NewItem();
+                            dddoc = doc.Detalle.NewItem();
                             // carga producto
                             bool resultado = this.oDriver.Manipulation.load(oProducto, Convert.ToInt32(detalle["sys_pk"]));
                             if (!resultado)
@@ -732,7 +732,7 @@ namespace blFlujoDocumentos
                             // doc.IAlmacen, so the document's warehouse must already be set. No
                             // row from that query means zero stock.
                             pExistencias.add("PKAlmacen", doc.IAlmacen.sys_pk); //% Funcion de obtencion de existencias
-                            DataSet existenciaProducto = (DataSet)this.oDriver.Query.dataset("qryDocFlujo_ExistenciaProducto",pExistencias);
+                            DataSet existenciaProducto = this.oDriver.Query.dataset("qryDocFlujo_ExistenciaProducto",pExistencias);
                             if(existenciaProducto.Tables[0].Rows.Count >=1)
                                dddoc.Exist_Almacen =  Convert.ToDecimal(existenciaProducto.Tables[0].Rows[0]["existenciaAlmacen"]);
                             else
@@ -800,7 +800,7 @@ namespace blFlujoDocumentos
             this.oDriver.Manipulation.load(oBlockDoc, "Serie = '" +
                 (stSerie ?? "").Replace("'", "''") + "' AND Documento = " + inDocumento + " AND Activo <>0");
 
-            return Convert.ToInt32(oBlockDoc.FUltimo);
+            return oBlockDoc.FUltimo;
         }
 
         public bool fijarFolio(FoliosDocumentos f)
