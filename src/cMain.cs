@@ -234,7 +234,7 @@ namespace blFlujoDocumentos
             if (remitente != null && destinatario != null && almacen != null && folio != null && divisa != null && tipo != null)
             {
                 docf_Documento oDoc = (docf_Documento)this.oDriver.GetEntityObject("docf_Documento");
-                docf_DDocumento oDDoc = (docf_DDocumento)this.oDriver.GetEntityObject("docf_DDocumento");
+                docf_DDocumento oDDoc = null;
 
                 Parameters parameters = new Parameters();
                 bool transaccionIniciada = false;
@@ -504,7 +504,7 @@ namespace blFlujoDocumentos
                 // The new document keeps the source document's exchange rate, so the costs below
                 // are converted with that rate.
                 inDoc.IDivisa = oDocumento.IDivisa;
-                inDoc.TCambio = oDocumento.TCambio; ;
+                inDoc.TCambio = oDocumento.TCambio;
                 // Instancia Tipo de documento
                 docf_Tipo oTipo = (docf_Tipo)this.oDriver.GetEntityObject("docf_Tipo");
                 // carga tipo de la requisicion
@@ -526,10 +526,8 @@ namespace blFlujoDocumentos
 
                 inDoc.IUsuario = oUserE;
                 inDoc.IDestinatario = oUserE;
-                // instancia clase folios documentos
-                FoliosDocumentos ofolio = (FoliosDocumentos)this.oDriver.GetEntityObject("FoliosDocumentos");
                 // asigna nuevo folio para documento reque ingred
-                ofolio = this.nuevoFolio(this.cDocumento_IDDoc, stSerie, NumFolio);
+                FoliosDocumentos ofolio = this.nuevoFolio(this.cDocumento_IDDoc, stSerie, NumFolio);
                 if (ofolio == null)
                     return null;
                 inDoc.IFolio = ofolio;
@@ -777,7 +775,6 @@ namespace blFlujoDocumentos
         private bool folioCorrecto(int inPKBlock, int inValFolio)
         {
             FoliosDocumentos oFolios = (FoliosDocumentos)this.oDriver.GetEntityObject("FoliosDocumentos");
-            bool pFolioCorrecto = false;
 
             if (!this.oDriver.Manipulation.load(oFolios,
                         "Block= " + inPKBlock + " AND Folio = " + inValFolio))
@@ -785,7 +782,7 @@ namespace blFlujoDocumentos
             else
             {
                 oFolios = null;
-                return pFolioCorrecto;
+                return false;
             }
         }
 
