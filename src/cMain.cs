@@ -817,8 +817,8 @@ namespace blFlujoDocumentos
         {
             this.clearLastErrDescription();
 
-            int lastNumTrans = 5;
-            int numTransaction = 1;
+            int maxIntentos = 5;
+            int numIntento = 1;
 
             try
             {
@@ -844,7 +844,7 @@ namespace blFlujoDocumentos
 
                     // The limit is checked after the increment, so the last folio tried is the
                     // starting folio + 5.
-                    if (numTransaction > lastNumTrans)
+                    if (numIntento > maxIntentos)
                     {
                         if (boWithTrans)
                             this.oDriver.Manipulation.rollback();
@@ -852,17 +852,17 @@ namespace blFlujoDocumentos
                         return false;
                     }
 
-                    ++numTransaction;
+                    ++numIntento;
                 }
 
                 // The final folio is sent both as Folio and as FolioF, so the block moves to the
                 // number actually saved, not the one first requested.
-                Parameters udpateParams = new Parameters();
-                udpateParams.add("Folio", f.Folio);
-                udpateParams.add("BlockPK", f.Block.sys_pk);
-                udpateParams.add("FolioF", f.Folio);
+                Parameters updateParams = new Parameters();
+                updateParams.add("Folio", f.Folio);
+                updateParams.add("BlockPK", f.Block.sys_pk);
+                updateParams.add("FolioF", f.Folio);
 
-                this.oDriver.Query.execute("cmdDocFlujo_UpdateBlockDocumentos_bl", udpateParams);
+                this.oDriver.Query.execute("cmdDocFlujo_UpdateBlockDocumentos_bl", updateParams);
 
                 if (boWithTrans)
                     this.oDriver.Manipulation.commit();
@@ -1437,11 +1437,11 @@ namespace blFlujoDocumentos
                 mTipo.Omitir_Asunto = true;
                 mTipo.Omitir_Notas = true;
                 mTipo.Activo = true;
-                Divisa mDivisa2 = (Divisa)this.oDriver.GetEntityObject("Divisa");
+                Divisa mDivisaPredeterminada = (Divisa)this.oDriver.GetEntityObject("Divisa");
                 // The default currency is the row whose Codigo is PMX or MXN. The result of the
                 // load is not checked.
-                this.oDriver.Manipulation.load(mDivisa2, "Codigo = 'PMX' or Codigo = 'MXN'");
-                mTipo.IDivisa_Predeterminada = mDivisa2;
+                this.oDriver.Manipulation.load(mDivisaPredeterminada, "Codigo = 'PMX' or Codigo = 'MXN'");
+                mTipo.IDivisa_Predeterminada = mDivisaPredeterminada;
 
 
                 // A document type is saved only if it passes validation, and the result of the
@@ -1471,7 +1471,7 @@ namespace blFlujoDocumentos
                 mTipo.Incl_Campo3 = true;
                 mTipo.Omitir_Asunto = true;
                 mTipo.Omitir_Notas = true;
-                mTipo.IDivisa_Predeterminada = mDivisa2;
+                mTipo.IDivisa_Predeterminada = mDivisaPredeterminada;
                 mTipo.Activo = true;
 
                 if (mTipo.validateRequiredFields())
@@ -1499,7 +1499,7 @@ namespace blFlujoDocumentos
                 mTipo.Incl_Campo3 = true;
                 mTipo.Omitir_Asunto = true;
                 mTipo.Omitir_Notas = true;
-                mTipo.IDivisa_Predeterminada = mDivisa2;
+                mTipo.IDivisa_Predeterminada = mDivisaPredeterminada;
                 mTipo.Activo = true;
 
                 if (mTipo.validateRequiredFields())
@@ -1527,7 +1527,7 @@ namespace blFlujoDocumentos
                 mTipo.Incl_Campo3 = true;
                 mTipo.Omitir_Asunto = true;
                 mTipo.Omitir_Notas = true;
-                mTipo.IDivisa_Predeterminada = mDivisa2;
+                mTipo.IDivisa_Predeterminada = mDivisaPredeterminada;
                 mTipo.Activo = true;
 
                 if (mTipo.validateRequiredFields())
@@ -1540,14 +1540,14 @@ namespace blFlujoDocumentos
                 docf_Status oAutorizado = insertarstatus("Autorizado", Convert.ToInt32(StatusRequisicion.Autorizado));
                 docf_Status oPedido = insertarstatus("Pedido", Convert.ToInt32(StatusRequisicion.Pedido));
                 docf_Status oTransito = insertarstatus("En transito", Convert.ToInt32(StatusRequisicion.En_Transito));
-                docf_Status oTermiando = insertarstatus("Terminado", Convert.ToInt32(StatusRequisicion.Terminado));
+                docf_Status oTerminado = insertarstatus("Terminado", Convert.ToInt32(StatusRequisicion.Terminado));
                 docf_Status oCancelado = insertarstatus("Cancelado", Convert.ToInt32(StatusRequisicion.Cancelado));
 
                 //Cambios de status validos
                 insertCambioE(oNuevo, oAutorizado);
                 insertCambioE(oNuevo, oCancelado);
                 insertCambioE(oAutorizado, oAutorizado);
-                insertCambioE(oAutorizado, oTermiando);
+                insertCambioE(oAutorizado, oTerminado);
                 insertCambioE(oAutorizado, oCancelado);
 
                 //Relación de tipos de documento con tipos de movimiento.
@@ -1569,23 +1569,23 @@ namespace blFlujoDocumentos
                     return false;
                 }
 
-                docf_tipomovimiento TimpoMovMovInternos = getTipoMovimiento(Convert.ToInt32(TipoMovimiento.Movimientos_Internos));
-                docf_tipomovimiento TimpoMovPedProv = getTipoMovimiento(Convert.ToInt32(TipoMovimiento.Pedido_Proveedor));
-                docf_tipomovimiento TimpoMovProduccion = getTipoMovimiento(Convert.ToInt32(TipoMovimiento.Produccion));
-                docf_tipomovimiento TimpoMovOtrosUsos = getTipoMovimiento(Convert.ToInt32(TipoMovimiento.Otros_usos));
+                docf_tipomovimiento TipoMovMovInternos = getTipoMovimiento(Convert.ToInt32(TipoMovimiento.Movimientos_Internos));
+                docf_tipomovimiento TipoMovPedProv = getTipoMovimiento(Convert.ToInt32(TipoMovimiento.Pedido_Proveedor));
+                docf_tipomovimiento TipoMovProduccion = getTipoMovimiento(Convert.ToInt32(TipoMovimiento.Produccion));
+                docf_tipomovimiento TipoMovOtrosUsos = getTipoMovimiento(Convert.ToInt32(TipoMovimiento.Otros_usos));
 
-                if (TimpoMovMovInternos == null || TimpoMovPedProv == null || TimpoMovProduccion == null || TimpoMovOtrosUsos == null)
+                if (TipoMovMovInternos == null || TipoMovPedProv == null || TipoMovProduccion == null || TipoMovOtrosUsos == null)
                 {
-                    TimpoMovMovInternos = null;
-                    TimpoMovPedProv = null;
-                    TimpoMovProduccion = null;
-                    TimpoMovOtrosUsos = null;
+                    TipoMovMovInternos = null;
+                    TipoMovPedProv = null;
+                    TipoMovProduccion = null;
+                    TipoMovOtrosUsos = null;
                     return false;
                 }
 
                 //////////////////// TIPOS PUNTO DE VENTA ////////////////////////
                 mRelacionTipo.ITipo = mTipoPuntoVenta;
-                mRelacionTipo.ITipo_Mov = TimpoMovMovInternos;
+                mRelacionTipo.ITipo_Mov = TipoMovMovInternos;
 
                 // The save is called with a second argument of false. The entity is cleared after
                 // each save, so every link starts empty.
@@ -1600,7 +1600,7 @@ namespace blFlujoDocumentos
 
                 //////////////////// TIPOS ALMACEN  ////////////////////////
                 mRelacionTipo.ITipo = mTipoAlmacen;
-                mRelacionTipo.ITipo_Mov = TimpoMovMovInternos;
+                mRelacionTipo.ITipo_Mov = TipoMovMovInternos;
 
                 resultado = this.oDriver.Manipulation.save(mRelacionTipo, false);
                 if (!resultado)
@@ -1612,7 +1612,7 @@ namespace blFlujoDocumentos
 
 
                 mRelacionTipo.ITipo = mTipoAlmacen;
-                mRelacionTipo.ITipo_Mov = TimpoMovPedProv;
+                mRelacionTipo.ITipo_Mov = TipoMovPedProv;
 
                 resultado = this.oDriver.Manipulation.save(mRelacionTipo, false);
                 if (!resultado)
@@ -1625,7 +1625,7 @@ namespace blFlujoDocumentos
 
                 //////////////////// TIPOS CENTRO PRODUCCION  /////////////////////
                 mRelacionTipo.ITipo = mTipoCentroProd;
-                mRelacionTipo.ITipo_Mov = TimpoMovMovInternos;
+                mRelacionTipo.ITipo_Mov = TipoMovMovInternos;
 
                 resultado = this.oDriver.Manipulation.save(mRelacionTipo, false);
                 if (!resultado)
@@ -1638,7 +1638,7 @@ namespace blFlujoDocumentos
                 // This pair repeats the previous one, so the production-center type is linked to
                 // internal movements twice.
                 mRelacionTipo.ITipo = mTipoCentroProd;
-                mRelacionTipo.ITipo_Mov = TimpoMovMovInternos;
+                mRelacionTipo.ITipo_Mov = TipoMovMovInternos;
 
                 resultado = this.oDriver.Manipulation.save(mRelacionTipo, false);
                 if (!resultado)
@@ -1649,7 +1649,7 @@ namespace blFlujoDocumentos
                 mRelacionTipo.clear();
 
                 mRelacionTipo.ITipo = mTipoCentroProd;
-                mRelacionTipo.ITipo_Mov = TimpoMovProduccion;
+                mRelacionTipo.ITipo_Mov = TipoMovProduccion;
 
                 resultado = this.oDriver.Manipulation.save(mRelacionTipo, false);
                 if (!resultado)
@@ -1662,7 +1662,7 @@ namespace blFlujoDocumentos
 
                 //////////////////// TIPOS GENERAL /////////////////////
                 mRelacionTipo.ITipo = mTipoGeneral;
-                mRelacionTipo.ITipo_Mov = TimpoMovMovInternos;
+                mRelacionTipo.ITipo_Mov = TipoMovMovInternos;
 
                 resultado = this.oDriver.Manipulation.save(mRelacionTipo, false);
                 if (!resultado)
@@ -1673,7 +1673,7 @@ namespace blFlujoDocumentos
                 mRelacionTipo.clear();
 
                 mRelacionTipo.ITipo = mTipoGeneral;
-                mRelacionTipo.ITipo_Mov = TimpoMovPedProv;
+                mRelacionTipo.ITipo_Mov = TipoMovPedProv;
 
                 resultado = this.oDriver.Manipulation.save(mRelacionTipo, false);
                 if (!resultado)
@@ -1684,7 +1684,7 @@ namespace blFlujoDocumentos
                 mRelacionTipo.clear();
 
                 mRelacionTipo.ITipo = mTipoGeneral;
-                mRelacionTipo.ITipo_Mov = TimpoMovProduccion;
+                mRelacionTipo.ITipo_Mov = TipoMovProduccion;
 
                 resultado = this.oDriver.Manipulation.save(mRelacionTipo, false);
                 if (!resultado)
@@ -1695,7 +1695,7 @@ namespace blFlujoDocumentos
                 mRelacionTipo.clear();
 
                 mRelacionTipo.ITipo = mTipoGeneral;
-                mRelacionTipo.ITipo_Mov = TimpoMovOtrosUsos;
+                mRelacionTipo.ITipo_Mov = TipoMovOtrosUsos;
 
                 resultado = this.oDriver.Manipulation.save(mRelacionTipo, false);
                 if (!resultado)
@@ -1713,17 +1713,17 @@ namespace blFlujoDocumentos
                 oAutorizado = null;
                 oPedido = null;
                 oTransito = null;
-                oTermiando = null;
+                oTerminado = null;
                 oCancelado = null;
                 mTipoPuntoVenta = null;
                 mTipoAlmacen = null;
                 mTipoCentroProd = null;
                 mTipoGeneral = null;
 
-                TimpoMovMovInternos = null;
-                TimpoMovPedProv = null;
-                TimpoMovProduccion = null;
-                TimpoMovOtrosUsos = null;
+                TipoMovMovInternos = null;
+                TipoMovPedProv = null;
+                TipoMovProduccion = null;
+                TipoMovOtrosUsos = null;
                 return true;
             }
             catch (Exception e)
