@@ -42,12 +42,12 @@ namespace blFlujoDocumentos
         public string lastErrorDescription = "";
 
         /// <summary>
-        /// Lsita de usuarios
+        /// Lista de usuarios
         /// </summary>
         private object UM = null;
 
         /// <summary>
-        /// Aignar driver de la base de datos.
+        /// Asignar driver de la base de datos.
         /// </summary>
         /// <param name="odriver"></param>
         public void setDBAccess(Driver odriver)
@@ -89,7 +89,7 @@ namespace blFlujoDocumentos
         }
 
         /// <summary>
-        /// Obtener el objeto Driver de instancie actualmente.
+        /// Obtener el objeto Driver instanciado actualmente.
         /// </summary>
         public Driver obDriver
         {
@@ -223,7 +223,7 @@ namespace blFlujoDocumentos
         /// </summary>
         /// <param name="remitente">El que hace el pedido</param>
         /// <param name="destinatario">El que suple o realiza el pedido</param>
-        /// <param name="almacen">El almacén del que se extraerán los artiulos</param>
+        /// <param name="almacen">El almacén del que se extraerán los artículos</param>
         /// <returns>Objeto de tipo docf_Documento</returns>
         public docf_Documento documento_atm_prodDebajoDelMinimo(TUser remitente, TUser destinatario, Almacen almacen, 
                                                                 FoliosDocumentos folio, Divisa divisa, docf_Tipo tipo, 
@@ -492,7 +492,7 @@ namespace blFlujoDocumentos
                 }
                 // instancia tabla Documento
                 docf_Documento oDocumento = (docf_Documento)this.oDriver.GetEntityObject("docf_Documento");
-                // carga documento tipo centro de producci+on
+                // carga documento tipo centro de producción
                 bool resultado = this.oDriver.Manipulation.load(oDocumento, inpkDocumento);
                 if (!resultado)
                 {
@@ -666,13 +666,13 @@ namespace blFlujoDocumentos
 
 
         /// <summary>
-        /// Obtiene ingredienetes de una receta
+        /// Obtiene ingredientes de una receta
         /// </summary>
         /// <param name="pkProductoReceta"> LLave Primaria de la  receta </param>
         /// <param name="doc">Documento en el que se agregaran estos ingredientes de receta </param>
         /// <param name="div"> Divisa de los ingredientes pertenecientes a la receta </param>
         /// <param name="cantidadAProducir"> La cantidad a producir, esta nos servira para saber cuanto de producto necesitara el ingrediente de la receta</param>
-        /// <returns> Un documento con  los comsumos de recetas </returns>
+        /// <returns> Un documento con  los consumos de recetas </returns>
         private docf_Documento IngredientesDeLaReceta(int pkProductoReceta, docf_Documento doc, Divisa div, decimal cantidadAProducir)
         {
             try
